@@ -696,7 +696,7 @@ namespace TorroRel
             // Sorting is FrontToBack, so layer depth sets the order and not the call order.
             // Full-screen art at depth 0 goes behind, and selectors, previews and sprites at 0.5
             // to 1 go on top. That is why each background can be drawn last in every case below.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend);
             switch (currentState)
             {
                 case GameState.Title:
