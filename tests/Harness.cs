@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 // Each test runs a whole Game on its own loop, so they run one at a time.
@@ -11,21 +13,24 @@ using Xunit;
 namespace TorroRel
 {
     /// <summary>
-    /// Runs a game through its own loop as its start does, taking one step of a script after
-    /// each frame's Update, and ends the game when the script ends. It also reads the centre
-    /// pixel of each frame the game draws.
+    /// Runs a game through its own loop as its start does, with the stand-in pads, taking one
+    /// step of a script after each frame's Update; a step that yields a sequence runs that
+    /// sequence first. The game ends when the script ends. It also reads the centre pixel of
+    /// each frame the game draws.
     /// </summary>
     class Script : DrawableGameComponent
     {
-        readonly IEnumerator steps;
+        readonly Stack<IEnumerator> steps = new Stack<IEnumerator>();
         readonly int maxFrames;
+        public readonly StandInPads pads;
         public int frames, draws;
         public Color centre;
 
         Script(Game game, Func<Script, IEnumerable> script, int max)
             : base(game)
         {
-            steps = script(this).GetEnumerator();
+            pads = new StandInPads(game, false);
+            steps.Push(script(this).GetEnumerator());
             maxFrames = max;
         }
 
@@ -33,8 +38,16 @@ namespace TorroRel
         {
             if (++frames > maxFrames)
                 throw new TimeoutException("The script did not end within " + maxFrames + " frames");
-            if (!steps.MoveNext())
-                Game.Exit();
+            while (steps.Count > 0)
+            {
+                if (!steps.Peek().MoveNext())
+                    steps.Pop();
+                else if (steps.Peek().Current is IEnumerable inner)
+                    steps.Push(inner.GetEnumerator());
+                else
+                    return;
+            }
+            Game.Exit();
         }
 
         public override void Draw(GameTime gameTime)
@@ -45,12 +58,44 @@ namespace TorroRel
             draws++;
         }
 
-        public static Script Run(Game game, Func<Script, IEnumerable> script, int maxFrames = 1200)
+        public static Script Run(Game game, Func<Script, IEnumerable> script, int maxFrames = 1500)
         {
             Script runner = new Script(game, script, maxFrames);
+            game.Components.Add(runner.pads);
             game.Components.Add(runner);
             game.Run();
             return runner;
+        }
+
+        /// <summary>
+        /// Presses a control of player one's pad (or the given pad) for one frame, and lets the
+        /// game read its release.
+        /// </summary>
+        public IEnumerable Press(Buttons control, PlayerIndex player = PlayerIndex.One)
+        {
+            pads.Set(player, control, true);
+            yield return null;
+            pads.Set(player, control, false);
+            yield return null;
+        }
+
+        public IEnumerable Hold(Buttons control, int count, PlayerIndex player = PlayerIndex.One)
+        {
+            pads.Set(player, control, true);
+            for (int i = 0; i < count; i++)
+                yield return null;
+            pads.Set(player, control, false);
+        }
+
+        public static IEnumerable Until(Func<bool> done)
+        {
+            while (!done())
+                yield return null;
+        }
+
+        public string state
+        {
+            get { return Field<object>(Game, "currentState").ToString(); }
         }
 
         /// <summary>
