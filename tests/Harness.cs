@@ -15,8 +15,7 @@ namespace TorroRel
     /// <summary>
     /// Runs a game through its own loop as its start does, with the stand-in pads, taking one
     /// step of a script after each frame's Update; a step that yields a sequence runs that
-    /// sequence first. The game ends when the script ends. It also reads the centre pixel of
-    /// each frame the game draws.
+    /// sequence first. The game ends when the script ends. Grab reads the next frame drawn.
     /// </summary>
     class Script : DrawableGameComponent
     {
@@ -24,7 +23,8 @@ namespace TorroRel
         readonly int maxFrames;
         public readonly StandInPads pads;
         public int frames, draws;
-        public Color centre;
+        bool grab;
+        Color[] screen;
 
         Script(Game game, Func<Script, IEnumerable> script, int max)
             : base(game)
@@ -52,9 +52,12 @@ namespace TorroRel
 
         public override void Draw(GameTime gameTime)
         {
-            Color[] pixel = new Color[1];
-            GraphicsDevice.GetBackBufferData(new Rectangle(640, 360, 1, 1), pixel, 0, 1);
-            centre = pixel[0];
+            if (grab)
+            {
+                screen = new Color[1280 * 720];
+                GraphicsDevice.GetBackBufferData(screen);
+                grab = false;
+            }
             draws++;
         }
 
@@ -85,6 +88,18 @@ namespace TorroRel
             for (int i = 0; i < count; i++)
                 yield return null;
             pads.Set(player, control, false);
+        }
+
+        public IEnumerable Grab()
+        {
+            grab = true;
+            while (grab)
+                yield return null;
+        }
+
+        public Color Pixel(int x, int y)
+        {
+            return screen[y * 1280 + x];
         }
 
         public static IEnumerable Until(Func<bool> done)

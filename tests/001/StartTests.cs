@@ -16,13 +16,14 @@ namespace TorroRel
             Assert.Equal(720, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
             Assert.Equal("Title", Script.Field<object>(game, "currentState").ToString());
             Texture2D splash = Script.Field<Texture2D[]>(game, "backgrounds")[0];
-            Assert.Equal(Script.Colour(splash), run.centre);
+            Assert.Equal(Script.Colour(splash), run.Pixel(640, 360));
         }
 
         static IEnumerable Title(Script run)
         {
             while (run.draws < 5)
                 yield return null;
+            yield return run.Grab();
         }
     }
 }
