@@ -524,6 +524,8 @@ namespace TorroRel
                     }
                     if (endTime < 0) {
                         currentState = GameState.InGame;
+                        // A double knock-out only speaks for the round in which it happened.
+                        annihilated = false;
                         // -1000 is the "no game-over timer running" sentinel that InGame checks
                         // for. It must be restored here so InGame does not jump straight to
                         // GameOver.
@@ -592,8 +594,8 @@ namespace TorroRel
                         currentState = GameState.GameOver;
                         selection = 0;
                     }
-                    // annihilated is only set, never cleared here. While true, GameOver picks its
-                    // screen from the winner margin rather than comparing the final health values.
+                    // annihilated is cleared when the next battle starts. While true, GameOver picks
+                    // its screen from the winner margin rather than comparing the final health values.
                     if (player1.health == 0 && player2.health == 0)
                     {
                         annihilated = true;
@@ -623,17 +625,17 @@ namespace TorroRel
                     {
                         backgroundTexture = backgrounds[6];
                     }
-                    // Because && binds tighter than ||, the selection check only limits the D-pad
-                    // branch. A stick push toggles between the two choices from either side.
-                    if (GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.LeftThumbstickRight) && prevGamePadState1.IsButtonUp(Buttons.LeftThumbstickRight) ||
-                        GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.DPadRight) && prevGamePadState1.IsButtonUp(Buttons.DPadRight) 
+                    // Right, by stick or D-pad, moves only from the left choice and left only from
+                    // the right one.
+                    if ((GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.LeftThumbstickRight) && prevGamePadState1.IsButtonUp(Buttons.LeftThumbstickRight) ||
+                        GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.DPadRight) && prevGamePadState1.IsButtonUp(Buttons.DPadRight)) 
                         && selection == 0)
                     {
                         selection = (selection + 1) % 2;
                         soundBank.PlayCue("menumove");
                     }
-                    if (GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.LeftThumbstickLeft) && prevGamePadState1.IsButtonUp(Buttons.LeftThumbstickLeft) ||
-                        GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.DPadLeft) && prevGamePadState1.IsButtonUp(Buttons.DPadLeft) 
+                    if ((GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.LeftThumbstickLeft) && prevGamePadState1.IsButtonUp(Buttons.LeftThumbstickLeft) ||
+                        GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.DPadLeft) && prevGamePadState1.IsButtonUp(Buttons.DPadLeft)) 
                         && selection == 1)
                     {
                         // Two choices, Rematch and Title, are drawn 588 px apart at x 228 and x
@@ -772,12 +774,12 @@ namespace TorroRel
                     spriteBatch.Draw(countdown[(int)endTime / 1000], new Vector2(512, 282), new Rectangle(0, 0, 256, 256), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
                     // The bar width scales energy so that 1000 maps to 500 px. For example, energy
                     // 600 gives 300 px.
-                    spriteBatch.Draw(energies, new Vector2(25, 25), new Rectangle(0, 0, (int)(player1.energy / 1000 * 500), 50), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.Draw(energies, new Vector2(25, 25), new Rectangle(0, 0, (int)(player1.energy / 1000.0 * 500), 50), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
                     // Player 2's bar is right-aligned so it ends at x 1255. The source x is
                     // shifted by the same amount so the bar shows the matching slice of the
                     // energies texture.
-                    spriteBatch.Draw(energies, new Vector2(1255 - (int)(player2.energy / 1000 * 500), 25), 
-                        new Rectangle(1255 - (int)(player2.energy / 1000 * 500), 0, (int)(player2.energy / 1000 * 500), 50), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.Draw(energies, new Vector2(1255 - (int)(player2.energy / 1000.0 * 500), 25), 
+                        new Rectangle(1255 - (int)(player2.energy / 1000.0 * 500), 0, (int)(player2.energy / 1000.0 * 500), 50), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
                     // Sheet frames are 64x64 on a 65-pixel stride, three per row, indexed by 8 -
                     // health. At health 8 the frame is (0,0). At health 4 it is frame 4, which is
                     // column 1, row 1, source (65,65).
@@ -814,11 +816,11 @@ namespace TorroRel
                 case GameState.InGame:
 
                     //HUD
-                    spriteBatch.Draw(energies, new Vector2(25, 25), new Rectangle(0, 0, (int)(player1.energy / 1000 * 500), 50), 
+                    spriteBatch.Draw(energies, new Vector2(25, 25), new Rectangle(0, 0, (int)(player1.energy / 1000.0 * 500), 50), 
                         Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
-                    spriteBatch.Draw(energies, new Vector2(1255 - (int)(player2.energy / 1000 * 500), 25),
+                    spriteBatch.Draw(energies, new Vector2(1255 - (int)(player2.energy / 1000.0 * 500), 25),
 
-                        new Rectangle(1255 - (int)(player2.energy / 1000 * 500), 0, (int)(player2.energy / 1000 * 500), 50), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                        new Rectangle(1255 - (int)(player2.energy / 1000.0 * 500), 0, (int)(player2.energy / 1000.0 * 500), 50), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
                     if (player1.health > 0)
                     {
                         if (player1.neutrino || player1.neutrinosafety != -1)
