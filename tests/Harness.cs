@@ -90,6 +90,33 @@ namespace TorroRel
             pads.Set(player, control, false);
         }
 
+        /// <summary>
+        /// Starts a match from the title on the chosen settings and waits for the battle.
+        /// </summary>
+        public IEnumerable Play()
+        {
+            yield return Press(Buttons.Start);
+            yield return Press(Buttons.A);
+            yield return Until(() => state == "InGame");
+        }
+
+        /// <summary>
+        /// Fires the given tank's pad whenever it can, until the other tank is out of health.
+        /// </summary>
+        public IEnumerable ShootDown(PlayerIndex player, Tank shooter, Tank target)
+        {
+            int wait = 0;
+            while (target.health > 0)
+            {
+                bool fire = wait-- <= 0 && shooter.energy > shooter.bulletCost;
+                pads.Set(player, Buttons.RightTrigger, fire);
+                if (fire)
+                    wait = 8;
+                yield return null;
+            }
+            pads.Set(player, Buttons.RightTrigger, false);
+        }
+
         public IEnumerable Grab()
         {
             grab = true;

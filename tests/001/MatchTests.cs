@@ -9,12 +9,6 @@ namespace TorroRel
 {
     public class MatchTests
     {
-        static IEnumerable Play(Script s)
-        {
-            yield return s.Press(Buttons.Start);
-            yield return s.Press(Buttons.A);
-        }
-
         [Fact]
         public void PlayPlacesTheTanksAndCountsDownToBattleOnTheChosenArena()
         {
@@ -62,8 +56,7 @@ namespace TorroRel
 
             IEnumerable Steps(Script s)
             {
-                yield return Play(s);
-                yield return Script.Until(() => s.state == "InGame");
+                yield return s.Play();
                 Tank player1 = Script.Field<Tank>(game, "player1"), player2 = Script.Field<Tank>(game, "player2");
 
                 // Player one drives to the top edge and player two to the bottom one.
@@ -87,16 +80,7 @@ namespace TorroRel
                 s.pads.Set(PlayerIndex.One, Buttons.RightThumbstickRight, false);
                 yield return null;
                 Assert.Equal(-(float)Math.PI / 4, player1.rotation, 4);
-                int wait = 0;
-                while (player2.health > 0)
-                {
-                    bool fire = wait-- <= 0 && player1.energy > player1.bulletCost;
-                    s.pads.Set(PlayerIndex.One, Buttons.RightTrigger, fire);
-                    if (fire)
-                        wait = 8;
-                    yield return null;
-                }
-                s.pads.Set(PlayerIndex.One, Buttons.RightTrigger, false);
+                yield return s.ShootDown(PlayerIndex.One, player1, player2);
                 Assert.Equal(8, player1.health);
                 Assert.Equal("InGame", s.state);
 
@@ -129,8 +113,7 @@ namespace TorroRel
 
             IEnumerable Steps(Script s)
             {
-                yield return Play(s);
-                yield return Script.Until(() => s.state == "InGame");
+                yield return s.Play();
                 Tank player1 = Script.Field<Tank>(game, "player1"), player2 = Script.Field<Tank>(game, "player2");
                 s.pads.Set(PlayerIndex.One, Buttons.LeftThumbstickRight, true);
                 s.pads.Set(PlayerIndex.Two, Buttons.LeftThumbstickLeft, true);

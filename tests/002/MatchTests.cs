@@ -9,24 +9,6 @@ namespace TorroRel
 {
     public class MatchTests
     {
-        /// <summary>
-        /// Fires the given tank's pad whenever it can, until the other tank's health falls to
-        /// the given value.
-        /// </summary>
-        internal static IEnumerable ShootDown(Script s, PlayerIndex player, Tank shooter, Tank target, int health = 0)
-        {
-            int wait = 0;
-            while (target.health > health)
-            {
-                bool fire = wait-- <= 0 && shooter.energy > shooter.bulletCost;
-                s.pads.Set(player, Buttons.RightTrigger, fire);
-                if (fire)
-                    wait = 8;
-                yield return null;
-            }
-            s.pads.Set(player, Buttons.RightTrigger, false);
-        }
-
         [Fact]
         public void PlayCountsDownARoundGoesToTheWinnerAndTheRematchKeepsTheSettings()
         {
@@ -69,7 +51,7 @@ namespace TorroRel
                 Assert.Equal("InGame", s.state);
 
                 // Player one faces player two from the start.
-                yield return ShootDown(s, PlayerIndex.One, player1, player2);
+                yield return s.ShootDown(PlayerIndex.One, player1, player2);
                 Assert.Equal(8, player1.health);
                 Assert.Equal(1, Script.Field<int>(game, "winner"));
                 frames = 0;

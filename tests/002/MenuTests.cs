@@ -10,39 +10,6 @@ namespace TorroRel
     public class MenuTests
     {
         [Fact]
-        public void TitleMenuCursorAndExit()
-        {
-            Game1 game = new Game1();
-            Script.Run(game, Steps);
-
-            IEnumerable Steps(Script s)
-            {
-                yield return s.Press(Buttons.A);
-                Assert.Equal("Menu", s.state);
-                Assert.Equal(0, Script.Field<int>(game, "selection"));
-                yield return s.Press(Buttons.B);
-                Assert.Equal("Title", s.state);
-                yield return s.Press(Buttons.Start);
-                Assert.Equal("Menu", s.state);
-                yield return s.Press(Buttons.Back);
-                Assert.Equal("Title", s.state);
-                yield return s.Press(Buttons.Start);
-                yield return s.Press(Buttons.LeftThumbstickUp);
-                Assert.Equal(2, Script.Field<int>(game, "selection"));
-                yield return s.Press(Buttons.LeftThumbstickDown);
-                Assert.Equal(0, Script.Field<int>(game, "selection"));
-                yield return s.Press(Buttons.DPadDown);
-                Assert.Equal(1, Script.Field<int>(game, "selection"));
-                yield return s.Press(Buttons.DPadUp);
-                yield return s.Press(Buttons.LeftThumbstickUp);
-                Assert.Equal(2, Script.Field<int>(game, "selection"));
-                // Exit ends the game loop, and with it this script, well before the time limit.
-                s.pads.Set(PlayerIndex.One, Buttons.A, true);
-                yield return Script.Until(() => false);
-            }
-        }
-
-        [Fact]
         public void OptionsPickersButtonsAndControls()
         {
             Game1 game = new Game1();

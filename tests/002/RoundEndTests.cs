@@ -8,13 +8,6 @@ namespace TorroRel
 {
     public class RoundEndTests
     {
-        static IEnumerable Play(Script s)
-        {
-            yield return s.Press(Buttons.Start);
-            yield return s.Press(Buttons.A);
-            yield return Script.Until(() => s.state == "InGame");
-        }
-
         [Fact]
         public void EnergyBarsScaleWithEnergy()
         {
@@ -23,7 +16,7 @@ namespace TorroRel
 
             IEnumerable Steps(Script s)
             {
-                yield return Play(s);
+                yield return s.Play();
                 Tank player1 = Script.Field<Tank>(game, "player1"), player2 = Script.Field<Tank>(game, "player2");
                 s.pads.Set(PlayerIndex.One, Buttons.RightTrigger, true);
                 s.pads.Set(PlayerIndex.Two, Buttons.RightTrigger, true);
@@ -52,7 +45,7 @@ namespace TorroRel
             IEnumerable Steps(Script s)
             {
                 Texture2D[] backgrounds = Script.Field<Texture2D[]>(game, "backgrounds");
-                yield return Play(s);
+                yield return s.Play();
                 s.pads.Set(PlayerIndex.One, Buttons.LeftThumbstickRight, true);
                 s.pads.Set(PlayerIndex.Two, Buttons.LeftThumbstickLeft, true);
                 yield return Script.Until(() => s.state == "GameOver");
@@ -88,7 +81,7 @@ namespace TorroRel
                 }
                 yield return Script.Until(() => player2.bullets.Count == 0);
                 Assert.Equal(3, player1.health);
-                yield return MatchTests.ShootDown(s, PlayerIndex.One, player1, player2);
+                yield return s.ShootDown(PlayerIndex.One, player1, player2);
                 Assert.Equal(0, Script.Field<int>(game, "winner"));
                 yield return Script.Until(() => s.state == "GameOver");
                 yield return null;
