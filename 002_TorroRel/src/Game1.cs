@@ -672,6 +672,7 @@ namespace TorroRel
                             bulletSpeed = 7;
                             infiniteEnergy = 1;
                             wallsSelection = 0;
+                            wallLayout = walls[wallsSelection];
                             backgroundSelection = 0;
                             currentState = GameState.Title;
                             soundBank.PlayCue("menuselect");

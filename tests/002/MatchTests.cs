@@ -136,6 +136,7 @@ namespace TorroRel
                 Assert.Equal(1, Script.Field<int>(game, "infiniteEnergy"));
                 Assert.Equal(0, Script.Field<int>(game, "backgroundSelection"));
                 Assert.Equal(0, Script.Field<int>(game, "wallsSelection"));
+                Assert.Empty(Script.Field<IEnumerable>(game, "wallLayout"));
             }
         }
     }
