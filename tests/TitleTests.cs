@@ -1,5 +1,6 @@
 using System.Collections;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -60,6 +61,10 @@ namespace TorroRel
                 yield return s.Press(Buttons.DPadUp);
                 yield return s.Press(Buttons.LeftThumbstickUp);
                 Assert.Equal(2, Script.Field<int>(game, "selection"));
+                // A played cue leaves the game's audio engine once its sound has ended.
+                for (int i = 0; i < 30; i++)
+                    yield return null;
+                Assert.Empty(Script.Field<IList>(Script.Field<AudioEngine>(game, "audioEngine"), "ActiveCues"));
                 // Exit ends the game loop, and with it this script, well before the time limit.
                 s.pads.Set(PlayerIndex.One, Buttons.A, true);
                 yield return Script.Until(() => false);

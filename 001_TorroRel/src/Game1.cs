@@ -574,6 +574,9 @@ namespace TorroRel
             prevGamePadState1 = GamePad.GetState(PlayerIndex.One, GamePadDeadZone.None);
             prevGamePadState2 = GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.None);
 
+            // Let the audio engine finish the cues played and stopped this frame
+            audioEngine.Update();
+
             base.Update(gameTime);
         }
 

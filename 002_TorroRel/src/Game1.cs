@@ -685,6 +685,8 @@ namespace TorroRel
             // the end of Update.
             prevGamePadState1 = GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular);
             prevGamePadState2 = GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular);
+            // The audio engine finishes the cues played and stopped this frame.
+            audioEngine.Update();
             base.Update(gameTime);
         }
 
