@@ -471,14 +471,14 @@ namespace TorroRel
                     {
                         if (player1.bullets[x].Move(wallLayout, soundBank))
                         {
-                            player1.bullets.RemoveAt(x);
+                            player1.bullets.RemoveAt(x--);
                         }
                     }
 
                     for (int x = 0; x < player2.bullets.Count; x++)
                     {
                         if (player2.bullets[x].Move(wallLayout, soundBank))
-                            player2.bullets.RemoveAt(x);
+                            player2.bullets.RemoveAt(x--);
                     }
                     
                     // Start countdown when a player runs out of health

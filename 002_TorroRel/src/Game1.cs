@@ -570,11 +570,11 @@ namespace TorroRel
                     // Bullets whose Move returns true are removed from the list.
                     for (int i = 0; i < player1.bullets.Count; i++)
                     {
-                        if (player1.bullets[i].Move(wallLayout, soundBank)) { player1.bullets.RemoveAt(i);  }
+                        if (player1.bullets[i].Move(wallLayout, soundBank)) { player1.bullets.RemoveAt(i); i--; }
                     }
                     for (int i = 0; i < player2.bullets.Count; i++)
                     {
-                        if (player2.bullets[i].Move(wallLayout, soundBank)) { player2.bullets.RemoveAt(i); }
+                        if (player2.bullets[i].Move(wallLayout, soundBank)) { player2.bullets.RemoveAt(i); i--; }
                     }
                     // When either tank reaches 0 or below, a 3000 ms delay starts once, and the
                     // music stops. The endTime <= 0 test keeps the timer from restarting on later
