@@ -241,6 +241,11 @@ namespace TorroRel
         /// </summary>
         protected override void UnloadContent()
         {
+            // Release the audio
+            backgroundCue.Dispose();
+            soundBank.Dispose();
+            waveBank.Dispose();
+            audioEngine.Dispose();
         }
 
         /// <summary>
@@ -431,6 +436,7 @@ namespace TorroRel
                         endTime = -1000;
                         soundBank.PlayCue("countdownend");
                         // A new cue is needed because the old one was stopped.
+                        backgroundCue.Dispose();
                         backgroundCue = soundBank.GetCue("background");
                         backgroundCue.Play();
                     }

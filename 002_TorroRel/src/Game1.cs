@@ -172,6 +172,10 @@ namespace TorroRel
         /// </summary>
         protected override void UnloadContent()
         {
+            backgroundCue.Dispose();
+            soundBank.Dispose();
+            waveBank.Dispose();
+            audioEngine.Dispose();
         }
 
         /// <summary>
@@ -532,7 +536,8 @@ namespace TorroRel
                         endTime = -1000;
                         soundBank.PlayCue("countdownend");
                         // A stopped XACT cue cannot be played again, so a fresh cue is fetched
-                        // from the sound bank before each battle.
+                        // from the sound bank before each battle, and the old one is released.
+                        backgroundCue.Dispose();
                         backgroundCue = soundBank.GetCue("background");
                         backgroundCue.Play();
                     }
