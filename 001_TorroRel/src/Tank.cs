@@ -450,9 +450,10 @@ namespace TorroRel
                             {
                                 if (Math.Pow((bullets[index].position + new Vector2(-bullets[index].size / 4, -bullets[index].size / 4) - bullets[i].position - new Vector2(-bullets[i].size / 4, -bullets[i].size / 4)).Length(), 2) < Math.Pow(((bullets[index].size / 2) + (bullets[i].size / 2)), 2))
                                 {
-                                    bullets.RemoveAt(index);
-                                    bullets.RemoveAt(i);
-                                    index -= 1;
+                                    bullets.RemoveAt(Math.Max(index, i));
+                                    bullets.RemoveAt(Math.Min(index, i));
+                                    if (i < index)
+                                        index -= 1;
                                 }
                             }
                         }
@@ -508,9 +509,10 @@ namespace TorroRel
                                 {
                                     if (Math.Pow((enemy.bullets[index].position + new Vector2(-enemy.bullets[index].size / 4, -enemy.bullets[index].size / 4) - enemy.bullets[i].position - new Vector2(-enemy.bullets[i].size / 4, -enemy.bullets[i].size / 4)).Length(), 2) < Math.Pow(((enemy.bullets[index].size / 2) + (enemy.bullets[i].size / 2)), 2))
                                     {
-                                        enemy.bullets.RemoveAt(index);
-                                        enemy.bullets.RemoveAt(i);
-                                        index -= 1;
+                                        enemy.bullets.RemoveAt(Math.Max(index, i));
+                                        enemy.bullets.RemoveAt(Math.Min(index, i));
+                                        if (i < index)
+                                            index -= 1;
                                     }
                                 }
                             }

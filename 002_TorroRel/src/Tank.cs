@@ -598,16 +598,16 @@ namespace TorroRel
                 {
                     try
                     {
-                        // Two of this player's own bullets that touch remove each other. Both
-                        // indices are removed and i is decremented.
+                        // Two of this player's own bullets that touch remove each other. The higher
+                        // index is removed first, and i is decremented when j was below it.
                         if (i != j && !bullets[i].neutrino && !bullets[j].neutrino)
                         {
                             if (Math.Pow(((bullets[i].position + new Vector2(-bullets[i].size / 4, -bullets[i].size / 4) - bullets[j].position - new Vector2(-bullets[j].size / 4, -bullets[j].size / 4)).Length()), 2)
                                 < Math.Pow(bullets[i].size / 2 + bullets[j].size / 2, 2))
                             {
-                                bullets.RemoveAt(i);
-                                bullets.RemoveAt(j);
-                                i--;
+                                bullets.RemoveAt(Math.Max(i, j));
+                                bullets.RemoveAt(Math.Min(i, j));
+                                if (j < i) { i--; }
                             }
                         }
                     }
@@ -666,9 +666,9 @@ namespace TorroRel
                                 if (Math.Pow(((enemy.bullets[i].position + new Vector2(-enemy.bullets[i].size / 4, -enemy.bullets[i].size / 4) - enemy.bullets[j].position - new Vector2(-enemy.bullets[j].size / 4, -enemy.bullets[j].size / 4)).Length()), 2)
                                     < Math.Pow(enemy.bullets[i].size / 2 + enemy.bullets[j].size / 2, 2))
                                 {
-                                    enemy.bullets.RemoveAt(i);
-                                    enemy.bullets.RemoveAt(j);
-                                    i--;
+                                    enemy.bullets.RemoveAt(Math.Max(i, j));
+                                    enemy.bullets.RemoveAt(Math.Min(i, j));
+                                    if (j < i) { i--; }
                                 }
                             }
                         }
