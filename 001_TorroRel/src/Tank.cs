@@ -260,7 +260,7 @@ namespace TorroRel
                         {
                             if (player1.IsButtonDown(Buttons.LeftThumbstickDown) && position.Y < walls[index].position.Y)
                                 position = new Vector2(position.X, walls[index].position.Y - (size / 2));
-                            if (player1.IsButtonDown(Buttons.LeftThumbstickUp) && position.Y > walls[index].position.Y + walls[index].shape.Height)
+                            else if (player1.IsButtonDown(Buttons.LeftThumbstickUp) && position.Y > walls[index].position.Y + walls[index].shape.Height)
                                 position = new Vector2(position.X, walls[index].position.Y + walls[index].shape.Height + (size / 2));
                             else
                                 position = new Vector2(walls[index].position.X + walls[index].shape.Width + (size / 2), position.Y);
@@ -323,7 +323,7 @@ namespace TorroRel
                         {
                             if (player2.IsButtonDown(Buttons.LeftThumbstickDown) && enemy.position.Y < walls[index].position.Y)
                                 enemy.position = new Vector2(enemy.position.X, walls[index].position.Y - (enemy.size / 2));
-                            if (player2.IsButtonDown(Buttons.LeftThumbstickUp) && enemy.position.Y > walls[index].position.Y + walls[index].shape.Height)
+                            else if (player2.IsButtonDown(Buttons.LeftThumbstickUp) && enemy.position.Y > walls[index].position.Y + walls[index].shape.Height)
                                 enemy.position = new Vector2(enemy.position.X, walls[index].position.Y + walls[index].shape.Height + (enemy.size / 2));
                             else
                                 enemy.position = new Vector2(walls[index].position.X + walls[index].shape.Width + (enemy.size / 2), enemy.position.Y);
@@ -374,11 +374,11 @@ namespace TorroRel
                 {
                     health = 0;
                     enemy.health = 0;
-                    // Player 1 rumbles for 2.7 s through the timer. Player 2 is driven directly,
-                    // because this object's timer only tracks one pad.
+                    // Each tank rumbles for 2.7 s through its own timer. Player 2 is also
+                    // driven directly.
                     updateRumble(2.7, 0, (PlayerIndex)0);//player1
                     GamePad.SetVibration((PlayerIndex)1, 1, 1);//player2
-                    updateRumble(2.7, 0, (PlayerIndex)1);
+                    enemy.updateRumble(2.7, 0, (PlayerIndex)1);
                     sounds.PlayCue("pop");
                 }
             }
@@ -392,7 +392,7 @@ namespace TorroRel
                 {
                     bullets.RemoveAt(index);
                     enemy.health -= 1;
-                    updateRumble(.2, 0, (PlayerIndex)1);
+                    enemy.updateRumble(.2, 0, (PlayerIndex)1);
                     sounds.PlayCue("hit");
                     if (entangled || enemy.entangled)
                     {
@@ -412,7 +412,7 @@ namespace TorroRel
                     if (entangled || enemy.entangled)
                     {
                         enemy.health -= 1;
-                        updateRumble(.2, 0, (PlayerIndex)1);
+                        enemy.updateRumble(.2, 0, (PlayerIndex)1);
                     }
                 }
                 else
@@ -482,7 +482,7 @@ namespace TorroRel
                         if (entangled || enemy.entangled)
                         {
                             enemy.health -= 1;
-                            updateRumble(.2, 0, (PlayerIndex)1);
+                            enemy.updateRumble(.2, 0, (PlayerIndex)1);
                         }
                     }
                     else if (!enemy.neutrino && enemy.neutrinosafety == -1 && !enemy.bullets[index].neutrino && enemy.health > 0
@@ -490,7 +490,7 @@ namespace TorroRel
                     {
                         enemy.bullets.RemoveAt(index);
                         enemy.health -= 1;
-                        updateRumble(.2, 0, (PlayerIndex)1);
+                        enemy.updateRumble(.2, 0, (PlayerIndex)1);
                         sounds.PlayCue("hit");
                         if (entangled || enemy.entangled)
                         {
