@@ -466,13 +466,12 @@ namespace TorroRel
                 index--;
             }
             // Rival bullets can only hit this tank while it is solid and in normal wall state. A
-            // rival bullet can also hit the rival itself.
-            if (!neutrino && neutrinosafety == -1)
+            // rival bullet can also hit the rival itself, whatever state this tank is in.
             {
                 index = enemy.bullets.Count - 1;
                 while (index >= 0)
                 {
-                    if (!enemy.bullets[index].neutrino && health > 0
+                    if (!neutrino && neutrinosafety == -1 && !enemy.bullets[index].neutrino && health > 0
                         && Math.Pow((position + new Vector2(-size / 4, -size / 4) - enemy.bullets[index].position - new Vector2(-enemy.bullets[index].size / 4, -enemy.bullets[index].size / 4)).Length(), 2) < Math.Pow(((size / 2) + (enemy.bullets[index].size / 2)), 2))
                     {
                         enemy.bullets.RemoveAt(index);

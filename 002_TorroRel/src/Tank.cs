@@ -618,13 +618,12 @@ namespace TorroRel
                 }
             }
 
-            // The enemy's bullets are only tested while this tank is solid, and that includes the
-            // enemy's self-hits below.
-            if (!neutrino && neutrinosafety == -1)
+            // The enemy's bullets hit this tank only while it is solid. The enemy's self-hits and
+            // bullet pairs below are tested whatever this tank does.
             {
                 for (int i = enemy.bullets.Count - 1; i >= 0; i--)
                 {
-                    if (!enemy.bullets[i].neutrino && health > 0)
+                    if (!neutrino && neutrinosafety == -1 && !enemy.bullets[i].neutrino && health > 0)
                     {
                         if (Math.Pow((position + new Vector2(-size / 4, -size / 4) - enemy.bullets[i].position - new Vector2(-enemy.bullets[i].size / 4, -enemy.bullets[i].size / 4)).Length(), 2) < Math.Pow(size / 2 + enemy.bullets[i].size / 2, 2))
                         {
