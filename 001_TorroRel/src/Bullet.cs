@@ -118,26 +118,26 @@ namespace TorroRel
         public Boolean Move(List<Wall> walls, SoundBank sounds) //returns true if bullet is destroyed
         {
             //check bounce on screen
-            if (position.X + size > screenSize.X) //right bounce
+            if (position.X + size > screenSize.X && velocity.X >= 0) //right bounce
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(-1, 0));
                 bounces--;
                 sounds.PlayCue("bounce");
             }
             // The top limit is y = 100, not 0, so shots never enter the strip above it.
-            if (position.Y < 100) //top bounce
+            if (position.Y < 100 && velocity.Y <= 0) //top bounce
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(0, 1));
                 bounces--;
                 sounds.PlayCue("bounce");
             }
-            if (position.X < 0) //left bounce
+            if (position.X < 0 && velocity.X <= 0) //left bounce
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(1, 0));
                 bounces--;
                 sounds.PlayCue("bounce");
             }
-            if (position.Y + size > screenSize.Y) //bottom bounce
+            if (position.Y + size > screenSize.Y && velocity.Y >= 0) //bottom bounce
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(0, -1));
                 bounces--;

@@ -52,7 +52,7 @@ namespace TorroRel
         /// </summary>
         public bool Move(List<Wall> walls, SoundBank sounds)
         {
-            if (position.X + size > screenSize.X)
+            if (position.X + size > screenSize.X && velocity.X >= 0)
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(-1, 0));
                 bounces -= 1;
@@ -60,21 +60,21 @@ namespace TorroRel
             }
 
             // The top edge is at y 100 rather than 0.
-            if (position.Y < 100)
+            if (position.Y < 100 && velocity.Y <= 0)
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(0, 1));
                 bounces -= 1;
                 sounds.PlayCue("bounce");
             }
 
-            if (position.X < 0)
+            if (position.X < 0 && velocity.X <= 0)
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(1, 0));
                 bounces -= 1;
                 sounds.PlayCue("bounce");
             }
 
-            if (position.Y + size > screenSize.Y)
+            if (position.Y + size > screenSize.Y && velocity.Y >= 0)
             {
                 velocity = Vector2.Reflect(velocity, new Vector2(0, -1));
                 bounces -= 1;
