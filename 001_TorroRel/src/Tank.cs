@@ -75,7 +75,7 @@ namespace TorroRel
             if (newsecs == 0 && milliseconds > 0)
                 rumbleTimer -= milliseconds;
             if (rumbleTimer < 0)
-                GamePad.SetVibration(player, (float)0, (float)0);
+                GamePad.SetVibration(player, 0, 0);
         }
 
         public void move(GamePadState gamepad, GamePadState pGamepad, Double milliseconds, PlayerIndex player, SoundBank sounds)
@@ -141,7 +141,7 @@ namespace TorroRel
                 // Firing happens only on the frame the right trigger crosses 0.5, comparing with
                 // the previous state, so holding it fires once. Energy must be above bulletCost,
                 // and a tank not in normal wall state cannot fire.
-                if (neutrinosafety == -1 && gamepad.Triggers.Right > 0.5f && pGamepad.Triggers.Right < 0.5f && !(energy <= bulletCost))
+                if (neutrinosafety == -1 && gamepad.Triggers.Right > 0.5f && pGamepad.Triggers.Right < 0.5f && energy > bulletCost)
                 {
                     int speed = bulletSpeed;
                     if (gamepad.Triggers.Left > 0)
@@ -151,7 +151,7 @@ namespace TorroRel
                     // total.
                     if (gamepad.Triggers.Left == 1 && energy > fastBulletCost)
                     {
-                        speed = (int)(bulletSpeed * 2);
+                        speed = bulletSpeed * 2;
                         energy -= fastBulletCost - bulletCost;
                         sounds.PlayCue("fastfire");
                     }
@@ -162,7 +162,7 @@ namespace TorroRel
                     // 20-pixel bullet so it is centred on that point. Reflecting (cos, sin) across
                     // (0, 1) flips the Y part for the same reason, so the shot travels the way the
                     // barrel points.
-                    bullets.Add(new Bullet(bulletTexture, 2.0, speed, 1, neutrino, 20, new Rectangle(new Random().Next(2) * 20, 0, 20, 20), ((position + ((float)(size / 2 + 12) * new Vector2((float)Math.Cos((double)rotation), -(float)Math.Sin((double)rotation))) + new Vector2(-10.0f, -10.0f))), Vector2.Reflect(new Vector2((float)Math.Cos((double)rotation), (float)Math.Sin((double)rotation)), new Vector2(0.0f, 1.0f)), screenSize));
+                    bullets.Add(new Bullet(bulletTexture, 2.0, speed, 1, neutrino, 20, new Rectangle(new Random().Next(2) * 20, 0, 20, 20), position + (size / 2 + 12) * new Vector2((float)Math.Cos(rotation), -(float)Math.Sin(rotation)) + new Vector2(-10, -10), Vector2.Reflect(new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)), new Vector2(0, 1)), screenSize));
                     energy -= bulletCost;
                     regentimer = 250;
                 }
@@ -170,7 +170,7 @@ namespace TorroRel
                 // when the stick is released, and also when it is pushed straight along one axis.
                 if (gamepad.ThumbSticks.Right.X != 0 && gamepad.ThumbSticks.Right.Y != 0)
                 {
-                    rotation = (float)(Math.Atan2(gamepad.ThumbSticks.Right.Y, gamepad.ThumbSticks.Right.X));
+                    rotation = (float)Math.Atan2(gamepad.ThumbSticks.Right.Y, gamepad.ThumbSticks.Right.X);
                 }
                 // Entering neutrino mode costs 600 energy on the press. Holding the button then
                 // drains 5 per frame, and releasing the button or running dry ends the mode and
@@ -376,9 +376,9 @@ namespace TorroRel
                     enemy.health = 0;
                     // Each tank rumbles for 2.7 s through its own timer. Player 2 is also
                     // driven directly.
-                    updateRumble(2.7, 0, (PlayerIndex)0);//player1
-                    GamePad.SetVibration((PlayerIndex)1, 1, 1);//player2
-                    enemy.updateRumble(2.7, 0, (PlayerIndex)1);
+                    updateRumble(2.7, 0, PlayerIndex.One);
+                    GamePad.SetVibration(PlayerIndex.Two, 1, 1);
+                    enemy.updateRumble(2.7, 0, PlayerIndex.Two);
                     sounds.PlayCue("pop");
                 }
             }
@@ -392,12 +392,12 @@ namespace TorroRel
                 {
                     bullets.RemoveAt(index);
                     enemy.health -= 1;
-                    enemy.updateRumble(.2, 0, (PlayerIndex)1);
+                    enemy.updateRumble(.2, 0, PlayerIndex.Two);
                     sounds.PlayCue("hit");
                     if (entangled || enemy.entangled)
                     {
                         health -= 1;
-                        updateRumble(.2, 0, (PlayerIndex)0);
+                        updateRumble(.2, 0, PlayerIndex.One);
                     }
                 }
 
@@ -407,12 +407,12 @@ namespace TorroRel
                 {
                     bullets.RemoveAt(index);
                     health -= 1;
-                    updateRumble(.2, 0, (PlayerIndex)0);
+                    updateRumble(.2, 0, PlayerIndex.One);
                     sounds.PlayCue("hit");
                     if (entangled || enemy.entangled)
                     {
                         enemy.health -= 1;
-                        enemy.updateRumble(.2, 0, (PlayerIndex)1);
+                        enemy.updateRumble(.2, 0, PlayerIndex.Two);
                     }
                 }
                 else
@@ -476,12 +476,12 @@ namespace TorroRel
                     {
                         enemy.bullets.RemoveAt(index);
                         health -= 1;
-                        updateRumble(.2, 0, (PlayerIndex)0);
+                        updateRumble(.2, 0, PlayerIndex.One);
                         sounds.PlayCue("hit");
                         if (entangled || enemy.entangled)
                         {
                             enemy.health -= 1;
-                            enemy.updateRumble(.2, 0, (PlayerIndex)1);
+                            enemy.updateRumble(.2, 0, PlayerIndex.Two);
                         }
                     }
                     else if (!enemy.neutrino && enemy.neutrinosafety == -1 && !enemy.bullets[index].neutrino && enemy.health > 0
@@ -489,12 +489,12 @@ namespace TorroRel
                     {
                         enemy.bullets.RemoveAt(index);
                         enemy.health -= 1;
-                        enemy.updateRumble(.2, 0, (PlayerIndex)1);
+                        enemy.updateRumble(.2, 0, PlayerIndex.Two);
                         sounds.PlayCue("hit");
                         if (entangled || enemy.entangled)
                         {
                             health -= 1;
-                            updateRumble(.2, 0, (PlayerIndex)0);
+                            updateRumble(.2, 0, PlayerIndex.One);
                         }
                     }
                     else
