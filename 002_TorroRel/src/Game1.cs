@@ -794,18 +794,18 @@ namespace TorroRel
                     spriteBatch.Draw(player1.texture, new Vector2(582, 50), 
                         new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White, 
                         (float)-Math.Atan2(GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.Y,
-                        (double)GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.X), new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
+                        GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.X), new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                     spriteBatch.Draw(player2.texture, new Vector2(698, 50), 
                         new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64), Color.White, 
                         (float)-Math.Atan2(GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.Y, 
-                        (double)GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.X), new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
+                        GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.X), new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
                     spriteBatch.Draw(hud, new Vector2(0, 0), new Rectangle(0, 0, 1280, 100), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.01f);
                     spriteBatch.Draw(player1.texture, player1.position,
                             new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White,
-                            (float)-Math.Atan2(GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.Y, (double)GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.X),
+                            (float)-Math.Atan2(GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.Y, GamePad.GetState(PlayerIndex.One, GamePadDeadZone.Circular).ThumbSticks.Right.X),
                             new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                     spriteBatch.Draw(player2.texture, player2.position, new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64), Color.White,
-                        (float)-Math.Atan2(GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.Y, (double)GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.X), 
+                        (float)-Math.Atan2(GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.Y, GamePad.GetState(PlayerIndex.Two, GamePadDeadZone.Circular).ThumbSticks.Right.X), 
                         new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
                     foreach (Wall w in wallLayout)
                     {
@@ -838,14 +838,14 @@ namespace TorroRel
                             // measured with y up, and SpriteBatch rotates with y down.
                             spriteBatch.Draw(neutrinoTexture, new Vector2(582, 50),
                                     new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White,
-                                    (float)-player1.rotation,
+                                    -player1.rotation,
                                     new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                         else if(player2.entangled)
                         {
                             spriteBatch.Draw(player2.texture, new Vector2(582, 50),
                                     new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White, 
-                                    (float)-player1.rotation, 
+                                    -player1.rotation, 
                                     new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
 
                         }
@@ -853,7 +853,7 @@ namespace TorroRel
                         {
 
                             spriteBatch.Draw(player1.texture, new Vector2(582, 50),
-                                    new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White, (float)-player1.rotation, new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White, -player1.rotation, new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                     }
                     if (player2.health > 0)
@@ -862,20 +862,20 @@ namespace TorroRel
                         {
                             spriteBatch.Draw(neutrinoTexture, new Vector2(698, 50),
                                     new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64), Color.White,
-                                    (float)-player2.rotation,
+                                    -player2.rotation,
                                     new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                         else if (player1.entangled)
                         {
                             spriteBatch.Draw(player1.texture, new Vector2(698, 50),
                                     new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64),
-                                    Color.White, (float)-player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    Color.White, -player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                         else
                         {
                             spriteBatch.Draw(player2.texture, new Vector2(698, 50),
                                     new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64),
-                                    Color.White, (float)-player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    Color.White, -player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
 
                         }
                     }
@@ -889,20 +889,20 @@ namespace TorroRel
 
                             spriteBatch.Draw(neutrinoTexture, player1.position,
                                     new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White,
-                                    (float)-player1.rotation,
+                                    -player1.rotation,
                                     new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                         else if (player2.entangled)
                         {
                             spriteBatch.Draw(player2.texture, player1.position,
                                     new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White,
-                                    (float)-player1.rotation, new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    -player1.rotation, new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                         else
                         {
                             spriteBatch.Draw(player1.texture, player1.position,
                                     new Rectangle((8 - player1.health) % 3 * 65, (8 - player1.health) / 3 * 65, 64, 64), Color.White, 
-                                    (float)-player1.rotation, new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    -player1.rotation, new Vector2(player1.size / 2, player1.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                     }
                     if (player2.health > 0)
@@ -911,21 +911,21 @@ namespace TorroRel
                         {
                             spriteBatch.Draw(neutrinoTexture, player2.position,
                                     new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64), Color.White,
-                                    (float)-player2.rotation,
+                                    -player2.rotation,
                                     new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                         else if (player1.entangled)
                         {
                             spriteBatch.Draw(player1.texture, player2.position,
                                     new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64),
-                                    Color.White, (float)-player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    Color.White, -player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
 
                         }
                         else
                         {
                             spriteBatch.Draw(player2.texture, player2.position,
                                     new Rectangle((8 - player2.health) % 3 * 65, (8 - player2.health) / 3 * 65, 64, 64), Color.White,
-                                    (float)-player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
+                                    -player2.rotation, new Vector2(player2.size / 2, player2.size / 2), 1, SpriteEffects.None, 0.75f);
                         }
                     }
                     foreach(Wall w in wallLayout)

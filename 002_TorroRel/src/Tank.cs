@@ -250,7 +250,7 @@ namespace TorroRel
                 // one axis therefore keeps the old rotation.
                 if (gamepad.ThumbSticks.Right.X != 0 && gamepad.ThumbSticks.Right.Y != 0)
                 {
-                    rotation = (float)Math.Atan2(gamepad.ThumbSticks.Right.Y, (float)gamepad.ThumbSticks.Right.X);
+                    rotation = (float)Math.Atan2(gamepad.ThumbSticks.Right.Y, gamepad.ThumbSticks.Right.X);
                 }
 
                 // On pressing the left shoulder, 500 energy buys phasing. While it is held,
