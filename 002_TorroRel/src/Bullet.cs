@@ -84,38 +84,37 @@ namespace TorroRel
             inwall = 0;
 
             //Walls Collision Detection
-            foreach (Wall p in walls)
+            foreach (Wall wall in walls)
             {
                 // Neutrino bullets never collide with walls, though they still count toward the
                 // wall-exit tally below.
                 if (!neutrino)
                 { 
-                    if (new Rectangle((int)this.position.X, (int)this.position.Y, size, size).Intersects(new Rectangle((int)p.position.X, (int)p.position.Y, p.shape.Width, p.shape.Height)))
+                    if (new Rectangle((int)position.X, (int)position.Y, size, size).Intersects(new Rectangle((int)wall.position.X, (int)wall.position.Y, wall.shape.Width, wall.shape.Height)))
                     {
-                        Vector2 manvel = this.velocity;
                         // Only bullets slower than 13.5 bounce; faster ones enter the wall and are
                         // marked by wasinwall.
-                        if (manvel.Length() < 15.0 * 0.9)
+                        if (velocity.Length() < 15.0 * 0.9)
                         {
-                            if (this.position.X < p.position.X && this.position.Y + size < p.position.Y + p.shape.Height && this.position.Y > p.position.Y && this.velocity.X > 0)
+                            if (position.X < wall.position.X && position.Y + size < wall.position.Y + wall.shape.Height && position.Y > wall.position.Y && velocity.X > 0)
                             {
                                 velocity = Vector2.Reflect(velocity, new Vector2(-1, 0));
                                 bounces -= 1;
                                 sounds.PlayCue("bounce");
                             }
-                            if (this.position.X > p.position.X && this.position.Y + size < p.position.Y + p.shape.Height && this.position.Y > p.position.Y && this.velocity.X < 0)
+                            if (position.X > wall.position.X && position.Y + size < wall.position.Y + wall.shape.Height && position.Y > wall.position.Y && velocity.X < 0)
                             {
                                 velocity = Vector2.Reflect(velocity, new Vector2(1, 0));
                                 bounces -= 1;
                                 sounds.PlayCue("bounce");
                             }
-                            if (this.position.Y < p.position.Y && this.position.X + size < p.position.X + p.shape.Width && this.position.X > p.position.X && this.velocity.Y > 0)
+                            if (position.Y < wall.position.Y && position.X + size < wall.position.X + wall.shape.Width && position.X > wall.position.X && velocity.Y > 0)
                             {
                                 velocity = Vector2.Reflect(velocity, new Vector2(0, -1));
                                 bounces -= 1;
                                 sounds.PlayCue("bounce");
                             }
-                            if (this.position.Y > p.position.Y && this.position.X + size < p.position.X + p.shape.Width && this.position.X > p.position.X && this.velocity.Y < 0)
+                            if (position.Y > wall.position.Y && position.X + size < wall.position.X + wall.shape.Width && position.X > wall.position.X && velocity.Y < 0)
                             {
                                 velocity = Vector2.Reflect(velocity, new Vector2(0, 1));
                                 bounces -= 1;
@@ -133,7 +132,7 @@ namespace TorroRel
                 // bullet is counted.
                 if (inwall != -1)
                 {
-                    if ((!new Rectangle((int)this.position.X, (int)this.position.Y, size, size).Intersects(new Rectangle((int)p.position.X, (int)p.position.Y, p.shape.Width, p.shape.Height))))
+                    if (!new Rectangle((int)position.X, (int)position.Y, size, size).Intersects(new Rectangle((int)wall.position.X, (int)wall.position.Y, wall.shape.Width, wall.shape.Height)))
                     {
                         inwall += 1;
                     }
