@@ -162,7 +162,7 @@ namespace TorroRel
                     // 20-pixel bullet so it is centred on that point. Reflecting (cos, sin) across
                     // (0, 1) flips the Y part for the same reason, so the shot travels the way the
                     // barrel points.
-                    bullets.Add(new Bullet(bulletTexture, 2.0, speed, 1, neutrino, 20, new Rectangle(new Random().Next(2) * 20, 0, 20, 20), position + (size / 2 + 12) * new Vector2((float)Math.Cos(rotation), -(float)Math.Sin(rotation)) + new Vector2(-10, -10), Vector2.Reflect(new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)), new Vector2(0, 1)), screenSize));
+                    bullets.Add(new Bullet(bulletTexture, bulletTime, speed, 1, neutrino, 20, new Rectangle(new Random().Next(2) * 20, 0, 20, 20), position + (size / 2 + 12) * new Vector2((float)Math.Cos(rotation), -(float)Math.Sin(rotation)) + new Vector2(-10, -10), Vector2.Reflect(new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)), new Vector2(0, 1)), screenSize));
                     energy -= bulletCost;
                     regentimer = 250;
                 }

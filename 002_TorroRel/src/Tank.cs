@@ -239,7 +239,7 @@ namespace TorroRel
                         // of two 20 px frames at random. Reflecting over (0,1) flips Y, turning
                         // the math-space angle into a screen direction. A neutrino tank fires
                         // neutrino bullets, which skip all hit tests.
-                        bullets.Add(new Bullet(bulletTexture, 2, newBulletSpeed, 1, neutrino, 20, new Rectangle(new Random().Next(2) * 20, 0, 20, 20),
+                        bullets.Add(new Bullet(bulletTexture, bulletTime, newBulletSpeed, 1, neutrino, 20, new Rectangle(new Random().Next(2) * 20, 0, 20, 20),
                             position + ((size / 2) + 12) * new Vector2((float)Math.Cos(rotation), -(float)Math.Sin(rotation)) + new Vector2(-10, -10), 
                             Vector2.Reflect(new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)), new Vector2(0, 1)), screenSize));
                         energy -= bulletCost * infiniteEnergy;
